@@ -62,7 +62,7 @@ namespace AjaxCodeBuilder
                             // URL segment "Home".
                             controllerBaseUrl = controllerName.Substring(0, controllerName.LastIndexOf("Controller"));
                             controllerNameNamespace = methodInfo.DeclaringType.Namespace;
-                            controllerNameNamespace = controllerNameNamespace.Replace('.', '\\');
+                            controllerNameNamespace = controllerNameNamespace.Replace('.', Path.DirectorySeparatorChar);
                             // The namespace must contain "Controllers"; "App.Controllers.Admin"
                             // becomes the folder "Controllers\Admin".
                             controllerNameNamespace = controllerNameNamespace.Substring(controllerNameNamespace.IndexOf("Controllers"));
@@ -125,10 +125,10 @@ namespace AjaxCodeBuilder
                         scriptForAllMethod += script_temporary + "\n";
                     }
 
-                    string directoryPath = deploymentBasePath + "\\" + controllerNameNamespace;
+                    string directoryPath = deploymentBasePath + Path.DirectorySeparatorChar + controllerNameNamespace;
                     if (controllerName != "")
                     {
-                        string filename = deploymentBasePath + "\\" + controllerNameNamespace + "\\" + controllerName + ".js";
+                        string filename = deploymentBasePath + Path.DirectorySeparatorChar + controllerNameNamespace + Path.DirectorySeparatorChar + controllerName + ".js";
                         try
                         {
                             if (!Directory.Exists(directoryPath))
