@@ -31,7 +31,7 @@ namespace AjaxCodeBuilder
                 // by full name so no MVC assembly reference is needed. Controllers deriving
                 // through an intermediate base class are skipped.
                 var controllerMethodsList = from type in asm.GetTypes()
-                        where type.BaseType != null && type.BaseType.FullName.Equals("System.Web.Mvc.Controller")
+                        where type.BaseType != null && "System.Web.Mvc.Controller".Equals(type.BaseType.FullName)
                         select type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
 
                 foreach (MethodInfo[] controllerMethods in controllerMethodsList)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Web.Mvc;
 
 namespace Shop.Controllers
@@ -33,6 +34,11 @@ namespace Shop.Controllers
         {
             return "derived";
         }
+    }
+
+    // Its base type, List<T> over its own T, has no full name.
+    public class PageList<T> : List<T>
+    {
     }
 
     public class PlainController
