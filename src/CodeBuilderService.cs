@@ -76,12 +76,10 @@ namespace AjaxCodeBuilder
 
                         foreach (ParameterInfo param in paramInfoArray)
                         {
-                            string attributeValue = "";
-                            attributeValue = param.Name;
-                            parameterListOnly_tmp += attributeValue + ",";
+                            parameterListOnly_tmp += param.Name + ",";
                             // Each parameter adds "name='+name+'&", building a JavaScript string
                             // concatenation.
-                            parameterListQuery_tmp += param.Name + "='+" + attributeValue + "+'&";
+                            parameterListQuery_tmp += param.Name + "='+" + param.Name + "+'&";
                         }
 
                         if (!parameterListOnly_tmp.Equals(""))
@@ -134,7 +132,7 @@ namespace AjaxCodeBuilder
                             if (!Directory.Exists(directoryPath))
                             {
                                 // Try to create the directory.
-                                DirectoryInfo di = Directory.CreateDirectory(directoryPath);
+                                Directory.CreateDirectory(directoryPath);
                             }
 
                             if (File.Exists(filename))
