@@ -126,7 +126,7 @@ namespace AjaxCodeBuilder
                     string directoryPath = deploymentBasePath + Path.DirectorySeparatorChar + controllerNameNamespace;
                     if (controllerName != "")
                     {
-                        string filename = deploymentBasePath + Path.DirectorySeparatorChar + controllerNameNamespace + Path.DirectorySeparatorChar + controllerName + ".js";
+                        string filename = directoryPath + Path.DirectorySeparatorChar + controllerName + ".js";
                         try
                         {
                             if (!Directory.Exists(directoryPath))
